@@ -1,0 +1,383 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace BrowserKit
+{
+	[Serializable]
+	public partial class RobotBrowser : MarshalByRefObject, IDisposable
+	{
+		/// <summary>
+		/// Native frame pointer; stays zero until RobotInit finishes, and the methods that check
+		/// for null then return "", null or false instead of calling into the frame.
+		/// </summary>
+		private IntPtr _apiInstance;
+		private string tempStr;
+		private string name;
+		private string keycode;
+		public RobotBrowser()
+		{
+
+		}
+		/// <summary>
+		/// Returns "" when no frame exists and null when the native call throws.
+		/// </summary>
+		public unsafe string GetHtml()
+		{
+			try
+			{
+				MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+				if(frame==null)
+					return "";
+				// new string(char*) copies the null-terminated wide string into a managed string.
+				string str = new string(MainFrame_GetHTML(frame));
+				return str;
+			}
+			catch(System.Exception ex)
+			{
+
+			}
+			return null;
+		}
+		public unsafe void SetURL(string url)
+		{
+			try
+			{
+				MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+				// The ANSI copy lives only for the duration of the native call.
+				sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(url).ToPointer();
+				MainFrame_SetURL(frame, l_url);
+				Marshal.FreeHGlobal((IntPtr)l_url);
+			}
+			catch (System.Exception ex)
+			{
+
+			}
+		}
+		public unsafe string GetURL()
+		{
+			try
+			{
+				MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+				if(frame==null)
+					return "";
+				string str = new string(MainFrame_GetURL(frame));
+				return str;
+			}
+			catch(System.Exception ex)
+			{
+
+			}
+			return null;
+		}
+		public unsafe void EnableBox(bool mbBox)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame != null)
+			{
+				MainFrame_EnableBox(frame, mbBox);
+			}
+		}
+		public unsafe bool IsClosed()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+			{
+				// With no frame this reports not closed, the same as a live window.
+				return false;
+			}
+			return MainFrame_IsClosed(frame);
+		}
+		public unsafe bool ClickElementById(string id)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+			{
+				return false;
+			}
+			sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(id).ToPointer();
+			bool ret = MainFrame_ClickElementById(frame, l_id);
+			Marshal.FreeHGlobal((IntPtr)l_id);
+			return ret;
+		}
+        public unsafe bool ClickElementsByClass(string className)
+        {
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+            {
+                return false;
+            }
+            sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(className).ToPointer();
+            bool ret = MainFrame_ClickElementsByClass(frame, l_id);
+            Marshal.FreeHGlobal((IntPtr)l_id);
+            return ret;
+        }
+        public unsafe void GetCursorPosition(int* x, int* y)
+        {
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_GetCursorPosition(frame,x,y);
+        }
+		public unsafe void SetCursorPosition(int x, int y)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_SetCursorPosition(frame,x,y);
+		}
+		public unsafe void SetElementTextById(string id,string text)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(id).ToPointer();
+            sbyte* l_text = (sbyte*)Marshal.StringToHGlobalAnsi(text).ToPointer();
+            MainFrame_SetElementTextById(frame, l_id, l_text);
+            // Both buffers are freed only after MainFrame_SetElementTextById returns.
+            Marshal.FreeHGlobal((IntPtr)l_id);
+            Marshal.FreeHGlobal((IntPtr)l_text);
+        }
+		public unsafe bool ClickElementByName(string id)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+			{
+				return false;
+			}
+			sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(id).ToPointer();
+			bool ret = MainFrame_ClickElementByName(frame, l_id);
+			Marshal.FreeHGlobal((IntPtr)l_id);
+			return ret;
+		}
+		public unsafe bool ClickElementByText(string id)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+			{
+				return false;
+			}
+			sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(id).ToPointer();
+			// Buffer size counts the terminator: "OK" gives count 3, so malloc takes 6 bytes for
+			// three 2-byte wide chars.
+			int count = (id == null ? 0 : id.Length) + 1;
+			char* lng_id = (char*)malloc((uint)(count * 2));
+			// The text is narrowed to the ANSI code page and then widened again, because the
+			// native text click takes a wide string.
+			mbstowcs(lng_id, l_id, (uint)count);
+			bool ret = MainFrame_ClickElementByText(frame, lng_id);
+			// Both copies are freed right after the call, so the native side can read them only
+			// during the call.
+			free(lng_id);
+            Marshal.FreeHGlobal((IntPtr)l_id);
+			return ret;
+		}
+		public unsafe bool ClickElementByPoint(int x, int y)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			return MainFrame_ClickElementByPoint(frame, x, y);
+		}
+		public unsafe bool Click()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			return MainFrame_Click(frame);
+		}
+		public unsafe string GetTitle()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if(frame==null)
+				return "";
+            return new string(MainFrame_GetTitle(frame));
+		}
+		public unsafe void SetEnableScript(bool val)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_SetEnableScript(frame,val);
+		}
+		public unsafe void SetEnableImage(bool val)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            MainFrame_SetEnableImage(frame, val);
+		}
+		public unsafe void SetEnableCSS(bool val)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            MainFrame_SetEnableCSS(frame, val);
+		}
+		public unsafe void SetEnableDefaultToolTip(bool val)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            MainFrame_SetEnableDefaultToolTip(frame, val);
+		}
+		public unsafe void SetEnableBackForward(bool val)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            MainFrame_SetEnableBackForward(frame, val);
+		}
+		public unsafe void SetUserAgent(string url)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(url).ToPointer();
+			MainFrame_SetUserAgent(frame, l_url);
+			Marshal.FreeHGlobal((IntPtr)l_url);
+		}
+		public unsafe void SetEnableImageUrl(string str)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(str).ToPointer();
+			MainFrame_SetEnableImageUrl(frame, l_url);
+			Marshal.FreeHGlobal((IntPtr)l_url);
+		}
+		public unsafe void SetSoftInfo(string info)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(info).ToPointer();
+			MainFrame_SetSoftInfo(frame, l_url);
+			Marshal.FreeHGlobal((IntPtr)l_url);
+		}
+		public unsafe void SetPageTimeoutSeconds(int x)
+		{
+            MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            MainFrame_SetPageTimeoutSeconds(frame, x);
+		}
+		public unsafe bool LoadFinished()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame != null)
+				return MainFrame_LoadFinished(frame);
+			return false;
+		}
+		public unsafe void DisplayStadu(bool std)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_DisplayStadu(frame, std);
+		}
+		public unsafe void Close()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_Close(frame);
+		}
+		public unsafe bool CanGoBack(int count)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			return false;
+		}
+		public unsafe bool GoBack()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			return MainFrame_GoBack(frame);
+		}
+		public unsafe bool CanGoForward(int count)
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			return false;
+		}
+		public unsafe bool GoForward()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			return MainFrame_GoForward(frame);
+		}
+		public unsafe void Refresh()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_Refresh(frame);
+		}
+		public unsafe void CancelLoad()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_CancelLoad(frame);
+		}
+		public unsafe void DeleteFrame()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_Close(frame);
+		}
+		public unsafe void OnFinalMessage()
+		{
+			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			MainFrame_OnFinalMessage(frame);
+		}
+		public void InitializeWorkingSpace(string url)
+		{
+			RobotInit(url);
+		}
+		public unsafe void ShowWindow(bool show)
+		{
+			void* pTable = (void*)_apiInstance.ToPointer();
+			sbyte* bShow;
+			if (show)
+			{
+				// The show flag goes to CenterWindow as the ANSI string "1" or "0", not as a bool.
+				bShow = (sbyte*)Marshal.StringToHGlobalAnsi("1").ToPointer();
+			}
+			else
+			{
+				bShow = (sbyte*)Marshal.StringToHGlobalAnsi("0").ToPointer();
+			}
+			CWindowWnd_CenterWindow((CWindowWnd*)pTable,bShow,true);
+			Marshal.FreeHGlobal((IntPtr)bShow);
+		}
+        /// <summary>
+        /// Exceptions are swallowed, so a failed start leaves _apiInstance unchanged and the
+        /// instance without a frame.
+        /// </summary>
+        private unsafe void RobotInit(string url)
+		{
+			try {
+				MainFrame* ff;
+				{
+					// Raw 2984-byte block; MainFrame_Robot then builds the frame inside it.
+					MainFrame* frame = (MainFrame*)@new(2984);
+					bool constructed = false;
+					try {
+					if (frame != null) 
+					{
+						ff = MainFrame_Robot(frame);
+					}
+					else
+						{
+							ff = null;
+						}
+					constructed = true;
+					}
+					finally {
+					// constructed stays false only if MainFrame_Robot threw, and then the raw
+					// block is freed here; once construction succeeds, the frame is never deleted
+					// in this method.
+					if (!constructed)
+						delete(frame);
+					}
+				}
+				MainFrame* pTable = ff;
+				if (pTable != null)
+				{
+					// The window is created and centered first; images, default tooltips and
+					// back/forward are then turned off for every new window, and the SetEnable
+					// methods turn them back on.
+					MainFrame_ForceRefresh(pTable, true);
+					MainFrame_DisplayStadu(pTable, false);
+					sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(url).ToPointer();
+					HWND__* Create = MainFrame_Create(pTable, l_url);
+					Marshal.FreeHGlobal((IntPtr)l_url);
+					CWindowWnd_CenterWindow((CWindowWnd*)pTable);
+					MainFrame_OnFinalMessage(pTable);
+					MainFrame_SetEnableImage(pTable, false);
+					MainFrame_SetEnableDefaultToolTip(pTable, false);
+					MainFrame_SetEnableBackForward(pTable, false);
+					IntPtr ptr = new IntPtr(pTable);
+					// Stored only after setup has finished, so other methods never see a
+					// half-configured frame.
+					_apiInstance = ptr;
+				}
+			}
+			catch(System.Exception ex)
+			{
+
+			}
+		}
+		/// <summary>
+		/// Holds no cleanup; the native frame is closed only through Close or DeleteFrame.
+		/// </summary>
+		protected virtual void Dispose(bool disposing)
+		{
+		}
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}
