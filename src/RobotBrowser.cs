@@ -82,8 +82,7 @@ namespace BrowserKit
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
 			if (frame == null)
 			{
-				// With no frame this reports not closed, the same as a live window.
-				return false;
+				return true;
 			}
 			return MainFrame_IsClosed(frame);
 		}
@@ -253,7 +252,7 @@ namespace BrowserKit
 		public unsafe bool CanGoBack(int count)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
-			return false;
+			return MainFrame_CanGoBack(frame, count);
 		}
 		public unsafe bool GoBack()
 		{
@@ -263,7 +262,7 @@ namespace BrowserKit
 		public unsafe bool CanGoForward(int count)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
-			return false;
+			return MainFrame_CanGoForward(frame, count);
 		}
 		public unsafe bool GoForward()
 		{
@@ -297,18 +296,7 @@ namespace BrowserKit
 		public unsafe void ShowWindow(bool show)
 		{
 			void* pTable = (void*)_apiInstance.ToPointer();
-			sbyte* bShow;
-			if (show)
-			{
-				// The show flag goes to CenterWindow as the ANSI string "1" or "0", not as a bool.
-				bShow = (sbyte*)Marshal.StringToHGlobalAnsi("1").ToPointer();
-			}
-			else
-			{
-				bShow = (sbyte*)Marshal.StringToHGlobalAnsi("0").ToPointer();
-			}
-			CWindowWnd_CenterWindow((CWindowWnd*)pTable,bShow,true);
-			Marshal.FreeHGlobal((IntPtr)bShow);
+			CWindowWnd_ShowWindow((CWindowWnd*)pTable,show,true);
 		}
         /// <summary>
         /// Exceptions are swallowed, so a failed start leaves _apiInstance unchanged and the
@@ -369,10 +357,12 @@ namespace BrowserKit
 			}
 		}
 		/// <summary>
-		/// Holds no cleanup; the native frame is closed only through Close or DeleteFrame.
+		/// Closes the native frame through DeleteFrame when disposing and a frame exists.
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
+			if (disposing && _apiInstance != IntPtr.Zero)
+				DeleteFrame();
 		}
 		public void Dispose()
 		{
