@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BrowserKit.Tests
 {
-	public class RobotBrowserTests
+	public class RobotBrowserTests : IDisposable
 	{
 		private readonly string dir = Directory.CreateTempSubdirectory().FullName;
 		private readonly string a, b;
@@ -14,6 +14,8 @@ namespace BrowserKit.Tests
 			a = Page("a.html", "<html><head><title>Page A</title></head><body><a id=\"next\" name=\"go\" class=\"link main\" href=\"b.html\">Nächste</a><input id=\"field\" value=\"old\"></body></html>");
 			b = Page("b.html", "<title>Page B</title>");
 		}
+
+		public void Dispose() => Directory.Delete(dir, true);
 
 		private string Page(string name, string html)
 		{
