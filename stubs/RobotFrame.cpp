@@ -11,6 +11,7 @@
 #include <string>
 #include <vector>
 using namespace std;
+using Utf16 = wstring_convert<codecvt_utf8_utf16<char16_t>, char16_t>;
 
 struct MainFrame
 {
@@ -40,7 +41,7 @@ static void Go(MainFrame* f, const string& url)
 
 static const char16_t* Out(MainFrame* f, const string& s)
 {
-	f->out = wstring_convert<codecvt_utf8_utf16<char16_t>, char16_t>("", u"").from_bytes(s);
+	f->out = Utf16("", u"").from_bytes(s);
 	return f->out.c_str();
 }
 
@@ -116,7 +117,7 @@ int MainFrame_ClickElementsByClass(MainFrame* f, const char* name) { return Clic
 int MainFrame_ClickElementByName(MainFrame* f, const char* name) { return Click(f, "name", name); }
 int MainFrame_ClickElementByText(MainFrame* f, const char16_t* text)
 {
-	return Click(f, "", wstring_convert<codecvt_utf8_utf16<char16_t>, char16_t>().to_bytes(text).c_str());
+	return Click(f, "", Utf16().to_bytes(text).c_str());
 }
 void MainFrame_SetElementTextById(MainFrame* f, const char* id, const char* text)
 {
@@ -128,7 +129,7 @@ void MainFrame_SetElementTextById(MainFrame* f, const char* id, const char* text
 void MainFrame_GetCursorPosition(MainFrame* f, int* x, int* y) { *x = f->x; *y = f->y; }
 void MainFrame_SetCursorPosition(MainFrame* f, int x, int y) { f->x = x; f->y = y; }
 int MainFrame_Click(MainFrame* f) { return f->loaded; }
-int MainFrame_ClickElementByPoint(MainFrame* f, int x, int y) { MainFrame_SetCursorPosition(f, x, y); return f->loaded; }
+int MainFrame_ClickElementByPoint(MainFrame* f, int x, int y) { MainFrame_SetCursorPosition(f, x, y); return MainFrame_Click(f); }
 int MainFrame_GoBack(MainFrame* f) { return Step(f, f->back, f->forward); }
 int MainFrame_GoForward(MainFrame* f) { return Step(f, f->forward, f->back); }
 int MainFrame_CanGoBack(MainFrame* f, int count) { return f->backForward && (int)f->back.size() >= count; }

@@ -19,8 +19,9 @@ namespace BrowserKit.Tests
 
 		private string Page(string name, string html)
 		{
-			File.WriteAllText(Path.Combine(dir, name), html);
-			return Path.Combine(dir, name);
+			string path = Path.Combine(dir, name);
+			File.WriteAllText(path, html);
+			return path;
 		}
 
 		private RobotBrowser Open(string url)
