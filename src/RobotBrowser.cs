@@ -7,8 +7,8 @@ namespace BrowserKit
 	public partial class RobotBrowser : MarshalByRefObject, IDisposable
 	{
 		/// <summary>
-		/// Native frame pointer; stays zero until RobotInit finishes, and the methods that check
-		/// for null then return "", null or false instead of calling into the frame.
+		/// Native frame pointer; stays zero until RobotInit finishes, and the methods then return
+		/// "", false or nothing instead of calling into the frame.
 		/// </summary>
 		private IntPtr _apiInstance;
 		private string tempStr;
@@ -43,6 +43,8 @@ namespace BrowserKit
 			try
 			{
 				MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+				if (frame == null)
+					return;
 				// The ANSI copy lives only for the duration of the native call.
 				sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(url).ToPointer();
 				MainFrame_SetURL(frame, l_url);
@@ -113,16 +115,22 @@ namespace BrowserKit
         public unsafe void GetCursorPosition(int* x, int* y)
         {
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
 			MainFrame_GetCursorPosition(frame,x,y);
         }
 		public unsafe void SetCursorPosition(int x, int y)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
 			MainFrame_SetCursorPosition(frame,x,y);
 		}
 		public unsafe void SetElementTextById(string id,string text)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
             sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(id).ToPointer();
             sbyte* l_text = (sbyte*)Marshal.StringToHGlobalAnsi(text).ToPointer();
             MainFrame_SetElementTextById(frame, l_id, l_text);
@@ -149,7 +157,7 @@ namespace BrowserKit
 			{
 				return false;
 			}
-			sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(id).ToPointer();
+			sbyte* l_id = (sbyte*)Marshal.StringToHGlobalAnsi(id ?? "").ToPointer();
 			// Buffer size counts the terminator: "OK" gives count 3, so malloc takes 6 bytes for
 			// three 2-byte wide chars.
 			int count = (id == null ? 0 : id.Length) + 1;
@@ -167,11 +175,15 @@ namespace BrowserKit
 		public unsafe bool ClickElementByPoint(int x, int y)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return false;
 			return MainFrame_ClickElementByPoint(frame, x, y);
 		}
 		public unsafe bool Click()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return false;
 			return MainFrame_Click(frame);
 		}
 		public unsafe string GetTitle()
@@ -184,31 +196,43 @@ namespace BrowserKit
 		public unsafe void SetEnableScript(bool val)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
 			MainFrame_SetEnableScript(frame,val);
 		}
 		public unsafe void SetEnableImage(bool val)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
             MainFrame_SetEnableImage(frame, val);
 		}
 		public unsafe void SetEnableCSS(bool val)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
             MainFrame_SetEnableCSS(frame, val);
 		}
 		public unsafe void SetEnableDefaultToolTip(bool val)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
             MainFrame_SetEnableDefaultToolTip(frame, val);
 		}
 		public unsafe void SetEnableBackForward(bool val)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
             MainFrame_SetEnableBackForward(frame, val);
 		}
 		public unsafe void SetUserAgent(string url)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(url).ToPointer();
 			MainFrame_SetUserAgent(frame, l_url);
 			Marshal.FreeHGlobal((IntPtr)l_url);
@@ -216,6 +240,8 @@ namespace BrowserKit
 		public unsafe void SetEnableImageUrl(string str)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(str).ToPointer();
 			MainFrame_SetEnableImageUrl(frame, l_url);
 			Marshal.FreeHGlobal((IntPtr)l_url);
@@ -223,6 +249,8 @@ namespace BrowserKit
 		public unsafe void SetSoftInfo(string info)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(info).ToPointer();
 			MainFrame_SetSoftInfo(frame, l_url);
 			Marshal.FreeHGlobal((IntPtr)l_url);
@@ -230,6 +258,8 @@ namespace BrowserKit
 		public unsafe void SetPageTimeoutSeconds(int x)
 		{
             MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+            if (frame == null)
+                return;
             MainFrame_SetPageTimeoutSeconds(frame, x);
 		}
 		public unsafe bool LoadFinished()
@@ -242,51 +272,71 @@ namespace BrowserKit
 		public unsafe void DisplayStadu(bool std)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			MainFrame_DisplayStadu(frame, std);
 		}
 		public unsafe void Close()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			MainFrame_Close(frame);
 		}
 		public unsafe bool CanGoBack(int count)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return false;
 			return MainFrame_CanGoBack(frame, count);
 		}
 		public unsafe bool GoBack()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return false;
 			return MainFrame_GoBack(frame);
 		}
 		public unsafe bool CanGoForward(int count)
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return false;
 			return MainFrame_CanGoForward(frame, count);
 		}
 		public unsafe bool GoForward()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return false;
 			return MainFrame_GoForward(frame);
 		}
 		public unsafe void Refresh()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			MainFrame_Refresh(frame);
 		}
 		public unsafe void CancelLoad()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			MainFrame_CancelLoad(frame);
 		}
 		public unsafe void DeleteFrame()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			MainFrame_Close(frame);
 		}
 		public unsafe void OnFinalMessage()
 		{
 			MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
+			if (frame == null)
+				return;
 			MainFrame_OnFinalMessage(frame);
 		}
 		public void InitializeWorkingSpace(string url)
@@ -296,6 +346,8 @@ namespace BrowserKit
 		public unsafe void ShowWindow(bool show)
 		{
 			void* pTable = (void*)_apiInstance.ToPointer();
+			if (pTable == null)
+				return;
 			CWindowWnd_ShowWindow((CWindowWnd*)pTable,show,true);
 		}
         /// <summary>

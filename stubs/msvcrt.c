@@ -1,11 +1,12 @@
 /* Stand-in for msvcrt, the Windows C runtime. malloc and free are libc's, found through this
    library's libc dependency; mbstowcs writes 2-byte wide chars as msvcrt's does, reading the
-   UTF-8 that .NET's ANSI strings are here. stubs.targets builds it to libmsvcrt.so. */
+   UTF-8 that .NET's ANSI strings are here, and like msvcrt's it fails on a null source.
+   stubs.targets builds it to libmsvcrt.so. */
 #include <stddef.h>
 
 size_t mbstowcs(unsigned short* dst, const char* src, size_t n)
 {
-	const unsigned char* s = (const unsigned char*)(src ? src : "");
+	const unsigned char* s = (const unsigned char*)src;
 	size_t i = 0;
 	while (i < n)
 	{

@@ -150,7 +150,7 @@ namespace BrowserKit.Tests
 		}
 
 		[Fact]
-		public void NoFrame()
+		public unsafe void NoFrame()
 		{
 			var browser = new RobotBrowser();
 			Assert.Equal("", browser.GetHtml());
@@ -159,6 +159,29 @@ namespace BrowserKit.Tests
 			Assert.False(browser.ClickElementById("next") || browser.ClickElementByName("go") || browser.ClickElementsByClass("link") || browser.ClickElementByText("Next"));
 			Assert.False(browser.LoadFinished());
 			Assert.True(browser.IsClosed());
+			Assert.False(browser.Click() || browser.ClickElementByPoint(1, 2) || browser.CanGoBack(1) || browser.GoBack() || browser.CanGoForward(1) || browser.GoForward());
+			int x = 3, y = 4;
+			browser.GetCursorPosition(&x, &y);
+			Assert.Equal((3, 4), (x, y));
+			browser.SetURL("a.html");
+			browser.SetCursorPosition(1, 2);
+			browser.SetElementTextById("field", "text");
+			browser.SetEnableScript(true);
+			browser.SetEnableImage(true);
+			browser.SetEnableCSS(true);
+			browser.SetEnableDefaultToolTip(true);
+			browser.SetEnableBackForward(true);
+			browser.SetUserAgent("BrowserKit");
+			browser.SetEnableImageUrl("*.png");
+			browser.SetSoftInfo("tests");
+			browser.SetPageTimeoutSeconds(5);
+			browser.DisplayStadu(true);
+			browser.Refresh();
+			browser.CancelLoad();
+			browser.OnFinalMessage();
+			browser.ShowWindow(true);
+			browser.Close();
+			browser.DeleteFrame();
 			browser.Dispose();
 		}
 	}
