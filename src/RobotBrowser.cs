@@ -409,11 +409,12 @@ namespace BrowserKit
 			}
 		}
 		/// <summary>
-		/// Closes the native frame through DeleteFrame when disposing and a frame exists.
+		/// Closes the native frame through DeleteFrame when disposing; with no frame, DeleteFrame
+		/// does nothing.
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
-			if (disposing && _apiInstance != IntPtr.Zero)
+			if (disposing)
 				DeleteFrame();
 		}
 		public void Dispose()
