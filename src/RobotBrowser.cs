@@ -29,8 +29,7 @@ namespace BrowserKit
 				if(frame==null)
 					return "";
 				// new string(char*) copies the null-terminated wide string into a managed string.
-				string str = new string(MainFrame_GetHTML(frame));
-				return str;
+				return new string(MainFrame_GetHTML(frame));
 			}
 			catch(System.Exception ex)
 			{
@@ -62,8 +61,7 @@ namespace BrowserKit
 				MainFrame* frame = (MainFrame*)_apiInstance.ToPointer();
 				if(frame==null)
 					return "";
-				string str = new string(MainFrame_GetURL(frame));
-				return str;
+				return new string(MainFrame_GetURL(frame));
 			}
 			catch(System.Exception ex)
 			{
@@ -345,7 +343,7 @@ namespace BrowserKit
 		}
 		public unsafe void ShowWindow(bool show)
 		{
-			void* pTable = (void*)_apiInstance.ToPointer();
+			void* pTable = _apiInstance.ToPointer();
 			if (pTable == null)
 				return;
 			CWindowWnd_ShowWindow((CWindowWnd*)pTable,show,true);
@@ -390,17 +388,16 @@ namespace BrowserKit
 					MainFrame_ForceRefresh(pTable, true);
 					MainFrame_DisplayStadu(pTable, false);
 					sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(url).ToPointer();
-					HWND__* Create = MainFrame_Create(pTable, l_url);
+					MainFrame_Create(pTable, l_url);
 					Marshal.FreeHGlobal((IntPtr)l_url);
 					CWindowWnd_CenterWindow((CWindowWnd*)pTable);
 					MainFrame_OnFinalMessage(pTable);
 					MainFrame_SetEnableImage(pTable, false);
 					MainFrame_SetEnableDefaultToolTip(pTable, false);
 					MainFrame_SetEnableBackForward(pTable, false);
-					IntPtr ptr = new IntPtr(pTable);
 					// Stored only after setup has finished, so other methods never see a
 					// half-configured frame.
-					_apiInstance = ptr;
+					_apiInstance = new IntPtr(pTable);
 				}
 			}
 			catch(System.Exception ex)
