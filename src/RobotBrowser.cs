@@ -343,10 +343,10 @@ namespace BrowserKit
 		}
 		public unsafe void ShowWindow(bool show)
 		{
-			void* pTable = _apiInstance.ToPointer();
-			if (pTable == null)
+			void* frame = _apiInstance.ToPointer();
+			if (frame == null)
 				return;
-			CWindowWnd_ShowWindow((CWindowWnd*)pTable,show,true);
+			CWindowWnd_ShowWindow((CWindowWnd*)frame,show,true);
 		}
         /// <summary>
         /// Exceptions are swallowed, so a failed start leaves _apiInstance unchanged and the
@@ -355,7 +355,7 @@ namespace BrowserKit
         private unsafe void RobotInit(string url)
 		{
 			try {
-				MainFrame* ff;
+				MainFrame* robot;
 				{
 					// Raw 2984-byte block; MainFrame_Robot then builds the frame inside it.
 					MainFrame* frame = (MainFrame*)@new(2984);
@@ -363,11 +363,11 @@ namespace BrowserKit
 					try {
 					if (frame != null) 
 					{
-						ff = MainFrame_Robot(frame);
+						robot = MainFrame_Robot(frame);
 					}
 					else
 						{
-							ff = null;
+							robot = null;
 						}
 					constructed = true;
 					}
@@ -379,25 +379,24 @@ namespace BrowserKit
 						delete(frame);
 					}
 				}
-				MainFrame* pTable = ff;
-				if (pTable != null)
+				if (robot != null)
 				{
 					// The window is created and centered first; images, default tooltips and
 					// back/forward are then turned off for every new window, and the SetEnable
 					// methods turn them back on.
-					MainFrame_ForceRefresh(pTable, true);
-					MainFrame_DisplayStadu(pTable, false);
+					MainFrame_ForceRefresh(robot, true);
+					MainFrame_DisplayStadu(robot, false);
 					sbyte* l_url = (sbyte*)Marshal.StringToHGlobalAnsi(url).ToPointer();
-					MainFrame_Create(pTable, l_url);
+					MainFrame_Create(robot, l_url);
 					Marshal.FreeHGlobal((IntPtr)l_url);
-					CWindowWnd_CenterWindow((CWindowWnd*)pTable);
-					MainFrame_OnFinalMessage(pTable);
-					MainFrame_SetEnableImage(pTable, false);
-					MainFrame_SetEnableDefaultToolTip(pTable, false);
-					MainFrame_SetEnableBackForward(pTable, false);
+					CWindowWnd_CenterWindow((CWindowWnd*)robot);
+					MainFrame_OnFinalMessage(robot);
+					MainFrame_SetEnableImage(robot, false);
+					MainFrame_SetEnableDefaultToolTip(robot, false);
+					MainFrame_SetEnableBackForward(robot, false);
 					// Stored only after setup has finished, so other methods never see a
 					// half-configured frame.
-					_apiInstance = new IntPtr(pTable);
+					_apiInstance = new IntPtr(robot);
 				}
 			}
 			catch(System.Exception ex)
